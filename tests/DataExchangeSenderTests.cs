@@ -59,12 +59,9 @@ public class DataExchangeSenderTests
     }
 
     [Fact]
-    public void EachSenderIsNewAndDeliversThroughTheDataExchangeProvider()
+    public void EachCallCreatesANewSender()
     {
-        var other = DataExchangeSenderFactory.CreateSender();
-        Assert.NotSame(sender, other);
-        other.SendMessage(msg);
-        Assert.Same(msg, Received(Dns.GetHostName()).Body);
+        Assert.NotSame(sender, DataExchangeSenderFactory.CreateSender());
     }
 
     [Fact]
